@@ -7,7 +7,6 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using ImageViewer.Resources;
 using System.Collections.ObjectModel;
 using FlickrNet;
 using ImageViewer.Helper;
