@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace FlickrNet
 {
@@ -82,9 +83,12 @@ namespace FlickrNet
             Answer(callback, () => FlickrService.Call(key, token, secret, needs, call));
         }
 
+        /// <summary>How long a web response takes to come back.</summary>
+        private const int ResponseMilliseconds = 100;
+
         private static void Answer<T>(Action<FlickrResult<T>> callback, Func<T> call)
         {
-            ThreadPool.QueueUserWorkItem(delegate
+            Task.Delay(ResponseMilliseconds).ContinueWith(_ => ThreadPool.QueueUserWorkItem(delegate
             {
                 FlickrResult<T> result = new FlickrResult<T>();
                 try
@@ -97,7 +101,7 @@ namespace FlickrNet
                     result.ErrorMessage = e.Message;
                 }
                 callback(result);
-            });
+            }));
         }
     }
 }

@@ -37,6 +37,8 @@ namespace PhoneHost
 
         public void Start()
         {
+            // Like the phone, answer the app's many downloads and requests at once rather than in turn.
+            ThreadPool.SetMinThreads(64, 64);
             App = new ImageViewer.App();
             IsRunning = true;
             PhoneApplicationService.Current.Launch();
@@ -46,7 +48,7 @@ namespace PhoneHost
             Settle();
         }
 
-        /// <summary>Runs the UI thread's queue until the app has been idle for a while.</summary>
+        /// <summary>Runs the UI thread's queue until it and the thread pool have been idle for a while.</summary>
         public void Settle()
         {
             var quiet = Stopwatch.StartNew();
@@ -62,7 +64,7 @@ namespace PhoneHost
                     errors.Add(e.GetBaseException().ToString());
                     ran = 1;
                 }
-                if (ran > 0) quiet.Restart();
+                if (ran > 0 || ThreadPool.PendingWorkItemCount > 0) quiet.Restart();
                 else Thread.Sleep(10);
             }
         }
