@@ -27,6 +27,15 @@ namespace ImageViewer.Tests
         /// <summary>A phone on which the app was never run, signed in as user when one is named.</summary>
         public static Phone FreshStart(string user = null, int updateInterval = 0)
         {
+            ClearStorage();
+            AppSetting.CheckUpdateSecondSpan = updateInterval;
+            if (user != null) IsoAccessToken.Current.SaveData(Token(user));
+            return Restart();
+        }
+
+        /// <summary>Empties the app's isolated storage and settings.</summary>
+        public static void ClearStorage()
+        {
             using (var store = IsolatedStorageFile.GetUserStoreForApplication())
             {
                 foreach (var directory in store.GetDirectoryNames())
@@ -34,9 +43,6 @@ namespace ImageViewer.Tests
                 foreach (var file in store.GetFileNames()) store.DeleteFile(file);
             }
             IsolatedStorageSettings.ApplicationSettings.Clear();
-            AppSetting.CheckUpdateSecondSpan = updateInterval;
-            if (user != null) IsoAccessToken.Current.SaveData(Token(user));
-            return Restart();
         }
 
         /// <summary>The app started again on the same phone.</summary>

@@ -31,6 +31,7 @@ namespace ImageViewer.Tests
         [Fact]
         public void SettingsGiveDefaultsUntilSet()
         {
+            Device.ClearStorage();
             Assert.Null(IsolateKeyValue.Get("never-set"));
             IsolateKeyValue.Set("never-set", 5);
             Assert.Equal(5, IsolateKeyValue.Get("never-set"));
