@@ -125,10 +125,6 @@ namespace FlickrNet
 
         internal static string Upload(string caller, byte[] bytes, string fileName, string title, string description, string tags, bool isPublic)
         {
-            if (bytes.Length == 0)
-            {
-                throw Error("Filesize was zero");
-            }
             string id = (Photos().Max(p => long.Parse((string)p.Attribute("id"))) + 1).ToString();
             string extension = Path.GetExtension(fileName ?? "").ToLowerInvariant();
             string image = "Uploads/" + id + (extension == "" ? ".jpg" : extension);

@@ -14,7 +14,6 @@ namespace ImageTools.IO
 {
     public interface IImageDecoder
     {
-        bool IsSupportedFileFormat(byte[] header);
     }
 
     public static class Decoders
@@ -36,44 +35,20 @@ namespace ImageTools.IO
 
 namespace ImageTools.IO.Png
 {
-    public class PngDecoder : IO.IImageDecoder
-    {
-        public bool IsSupportedFileFormat(byte[] header)
-        {
-            return header.Length >= 4 && header[0] == 0x89 && header[1] == 'P' && header[2] == 'N' && header[3] == 'G';
-        }
-    }
+    public class PngDecoder : IO.IImageDecoder { }
 }
 
 namespace ImageTools.IO.Jpeg
 {
-    public class JpegDecoder : IO.IImageDecoder
-    {
-        public bool IsSupportedFileFormat(byte[] header)
-        {
-            return header.Length >= 2 && header[0] == 0xFF && header[1] == 0xD8;
-        }
-    }
+    public class JpegDecoder : IO.IImageDecoder { }
 }
 
 namespace ImageTools.IO.Gif
 {
-    public class GifDecoder : IO.IImageDecoder
-    {
-        public bool IsSupportedFileFormat(byte[] header)
-        {
-            return header.Length >= 3 && header[0] == 'G' && header[1] == 'I' && header[2] == 'F';
-        }
-    }
+    public class GifDecoder : IO.IImageDecoder { }
 }
 
 namespace ImageTools.IO.Bmp
 {
-    public class BmpDecoder : IO.IImageDecoder
-    {
-        public bool IsSupportedFileFormat(byte[] header)
-        {
-            return header.Length >= 2 && header[0] == 'B' && header[1] == 'M';
-        }
-    }
+    public class BmpDecoder : IO.IImageDecoder { }
 }

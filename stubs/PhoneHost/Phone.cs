@@ -137,9 +137,17 @@ namespace PhoneHost
 
         private T Find<T>(string name) where T : class
         {
-            var found = Elements(Page).OfType<FrameworkElement>().FirstOrDefault(e => e.Name == name) as T;
+            // Only what is on screen can be touched.
+            var found = Elements(Page).OfType<FrameworkElement>().FirstOrDefault(e => e.Name == name && Visible(e)) as T;
             if (found == null) throw new InvalidOperationException("no " + typeof(T).Name + " named " + name);
             return found;
+        }
+
+        private static bool Visible(UIElement element)
+        {
+            for (; element != null; element = element.VisualParent)
+                if (element.Visibility == Visibility.Collapsed) return false;
+            return true;
         }
 
         /// <summary>The element and all below it, realized templates included, breadth first.</summary>

@@ -99,8 +99,6 @@ namespace System.Windows.Controls
         internal void RaiseClick() { Click?.Invoke(this, new RoutedEventArgs()); }
     }
 
-    public class Button : ButtonBase { }
-
     public class HyperlinkButton : ButtonBase { }
 
     public class ToggleButton : ButtonBase
@@ -124,8 +122,6 @@ namespace System.Windows.Controls
         public event RoutedEventHandler Checked;
         public event RoutedEventHandler Unchecked;
     }
-
-    public class CheckBox : ToggleButton { }
 
     public class RadioButton : ToggleButton
     {

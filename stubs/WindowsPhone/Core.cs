@@ -149,7 +149,6 @@ namespace System.Windows
         public double Width { get; set; } = double.NaN;
         public double Height { get; set; } = double.NaN;
         public ResourceDictionary Resources { get; } = new ResourceDictionary();
-        public DependencyObject Parent { get { return VisualParent; } }
 
         public event RoutedEventHandler Loaded;
         public event SizeChangedEventHandler SizeChanged;

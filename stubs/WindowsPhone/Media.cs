@@ -66,9 +66,6 @@ namespace System.Windows.Media.Imaging
     {
         private Uri uriSource;
 
-        public BitmapImage() { }
-        public BitmapImage(Uri uriSource) { UriSource = uriSource; }
-
         public event EventHandler<RoutedEventArgs> ImageOpened;
         public event EventHandler<ExceptionRoutedEventArgs> ImageFailed;
 
@@ -112,8 +109,5 @@ namespace System.Windows.Media.Imaging
 namespace System.Windows.Media.Animation
 {
     /// <summary>Storyboards are kept in the XAML, not run.</summary>
-    public class Storyboard : DependencyObject
-    {
-        public void Begin() { }
-    }
+    public class Storyboard : DependencyObject { }
 }

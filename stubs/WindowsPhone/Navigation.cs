@@ -72,8 +72,6 @@ namespace System.Windows.Navigation
         internal NavigationService(Microsoft.Phone.Controls.PhoneApplicationFrame frame) { this.frame = frame; }
 
         public bool Navigate(Uri source) { return frame.Navigate(source); }
-        public bool CanGoBack { get { return frame.CanGoBack; } }
-        public void GoBack() { frame.GoBack(); }
     }
 }
 

@@ -125,11 +125,7 @@ namespace Microsoft.Phone.Tasks
         }
     }
 
-    public class CameraCaptureTask
-    {
-        public event EventHandler<PhotoResult> Completed;
-        public void Show() { }
-    }
+    public class CameraCaptureTask { }
 }
 
 namespace Microsoft.Devices.Sensors
@@ -177,10 +173,7 @@ namespace Microsoft.Phone.Controls
 {
     public class PerformanceProgressBar : ProgressBar { }
 
-    public class ToggleSwitch : ToggleButton
-    {
-        public object Header { get; set; }
-    }
+    public class ToggleSwitch : ToggleButton { }
 
     public class PivotItem : ContentControl
     {

@@ -20,7 +20,7 @@ namespace System.Windows
         internal static readonly XNamespace X = "http://schemas.microsoft.com/winfx/2006/xaml";
         private static readonly string[] DefaultNamespaces =
         {
-            "System.Windows.Controls", "System.Windows", "System.Windows.Media", "System.Windows.Media.Imaging", "System.Windows.Media.Animation"
+            "System.Windows.Controls", "System.Windows", "System.Windows.Media"
         };
 
         private readonly object component;
