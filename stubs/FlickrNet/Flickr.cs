@@ -31,8 +31,8 @@ namespace FlickrNet
         public void PhotosSearchAsync(PhotoSearchOptions options, Action<FlickrResult<PhotoCollection>> callback)
         {
             string tags = options.Tags;
-            int page = options.Page, perPage = options.PerPage;
-            Send(callback, null, user => FlickrService.Search(tags, page, perPage));
+            int perPage = options.PerPage;
+            Send(callback, null, user => FlickrService.Search(tags, 1, perPage));
         }
 
         public void PeopleGetPhotosAsync(string userId, PhotoSearchExtras extras, int page, int perPage, Action<FlickrResult<PhotoCollection>> callback)

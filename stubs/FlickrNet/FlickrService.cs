@@ -117,7 +117,7 @@ namespace FlickrNet
             foreach (string id in List(User(caller), "contacts"))
             {
                 XElement user = User(id);
-                contacts.Add(new Contact { UserId = id, UserName = (string)user.Attribute("username"), RealName = (string)user.Attribute("realname") });
+                contacts.Add(new Contact { UserName = (string)user.Attribute("username") });
             }
             contacts.Total = contacts.Count;
             return contacts;
@@ -185,9 +185,7 @@ namespace FlickrNet
             {
                 Token = NewToken(),
                 TokenSecret = NewToken(),
-                UserId = (string)user.Attribute("id"),
-                Username = (string)user.Attribute("username"),
-                FullName = (string)user.Attribute("realname")
+                UserId = (string)user.Attribute("id")
             };
             request.Remove();
             state.Root.Add(new XElement("access", new XAttribute("token", token.Token),
@@ -236,7 +234,7 @@ namespace FlickrNet
             List<XElement> all = photos.ToList();
             perPage = perPage <= 0 ? 100 : Math.Min(perPage, 500);
             page = Math.Max(page, 1);
-            PhotoCollection result = new PhotoCollection { Total = all.Count, Page = page, PerPage = perPage, Pages = (all.Count + perPage - 1) / perPage };
+            PhotoCollection result = new PhotoCollection { Total = all.Count };
             foreach (XElement photo in all.Skip((page - 1) * perPage).Take(perPage))
             {
                 result.Add(ToPhoto(photo));
@@ -248,21 +246,15 @@ namespace FlickrNet
         {
             string folder = e.Document == state ? stateDir : dataDir;
             string url = new Uri(Path.GetFullPath(Path.Combine(folder, (string)e.Attribute("image")))).AbsoluteUri;
-            string owner = (string)e.Attribute("owner");
             return new Photo
             {
                 PhotoId = (string)e.Attribute("id"),
                 Title = (string)e.Attribute("title"),
-                Description = (string)e.Attribute("description"),
-                UserId = owner,
-                OwnerName = (string)User(owner).Attribute("username"),
                 Tags = new Collection<string>(List(e, "tags")),
-                ThumbnailUrl = url, SmallUrl = url, MediumUrl = url, LargeUrl = url,
+                ThumbnailUrl = url, SmallUrl = url, LargeUrl = url,
                 Latitude = (double?)e.Attribute("latitude") ?? 0,
                 Longitude = (double?)e.Attribute("longitude") ?? 0,
-                Accuracy = (GeoAccuracy)((int?)e.Attribute("accuracy") ?? 0),
-                Views = (int)e.Attribute("views"),
-                DateUploaded = (DateTime)e.Attribute("uploaded")
+                Accuracy = (GeoAccuracy)((int?)e.Attribute("accuracy") ?? 0)
             };
         }
 

@@ -15,34 +15,23 @@ namespace FlickrNet
     {
         public string PhotoId { get; set; }
         public string Title { get; set; }
-        public string Description { get; set; }
-        public string UserId { get; set; }
-        public string OwnerName { get; set; }
         public Collection<string> Tags { get; set; }
         public string ThumbnailUrl { get; set; }
         public string SmallUrl { get; set; }
-        public string MediumUrl { get; set; }
         public string LargeUrl { get; set; }
         public double Latitude { get; set; }
         public double Longitude { get; set; }
         public GeoAccuracy Accuracy { get; set; }
-        public int Views { get; set; }
-        public DateTime DateUploaded { get; set; }
     }
 
     public class PhotoCollection : Collection<Photo>
     {
         public int Total { get; set; }
-        public int Page { get; set; }
-        public int PerPage { get; set; }
-        public int Pages { get; set; }
     }
 
     public class Contact
     {
-        public string UserId { get; set; }
         public string UserName { get; set; }
-        public string RealName { get; set; }
     }
 
     public class ContactCollection : Collection<Contact>
@@ -54,7 +43,6 @@ namespace FlickrNet
     {
         public string Tags { get; set; }
         public int PerPage { get; set; }
-        public int Page { get; set; }
     }
 
     public class OAuthRequestToken
@@ -68,8 +56,6 @@ namespace FlickrNet
         public string Token { get; set; }
         public string TokenSecret { get; set; }
         public string UserId { get; set; }
-        public string Username { get; set; }
-        public string FullName { get; set; }
     }
 
     // The service always fills in every field, whatever extras are asked for.

@@ -165,8 +165,6 @@ namespace ImageViewer.Tests
 
             var found = Device.Call<PhotoCollection>(c => Device.Flickr().PhotosSearchAsync(new PhotoSearchOptions { Tags = "dawn", PerPage = 30 }, c)).Result;
             Assert.Equal(new[] { "Harbour at dawn" }, found.Select(p => p.Title));
-            Assert.Equal("10004@N01", found[0].UserId);
-            Assert.Equal("Boats", found[0].Description);
             phone.Touch("quit");
             Assert.Contains("Harbour at dawn", Device.Restart().Screen());
         }
