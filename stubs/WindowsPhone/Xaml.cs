@@ -72,7 +72,6 @@ namespace System.Windows
             Type type = target.GetType();
             var element = target as FrameworkElement;
             if (element != null) resources.Insert(0, element.Resources);
-            if (target is Application application) resources.Add(application.Resources);
             try
             {
                 foreach (var attribute in xaml.Attributes())
