@@ -4,11 +4,15 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Interop;
+using System.Windows.Markup;
 using System.Windows.Media;
+using System.Windows.Media.Animation;
 using System.Windows.Threading;
 
 [assembly: InternalsVisibleTo("PhoneHost")]
@@ -144,6 +148,7 @@ namespace System.Windows
         internal readonly List<BindingExpression> Bindings = new List<BindingExpression>();
         internal Dictionary<string, object> NameScope;
         internal string VisualState;
+        internal readonly List<VisualStateGroup> VisualStateGroups = new List<VisualStateGroup>();
 
         public string Name { get; set; }
         public double Width { get; set; } = double.NaN;
@@ -253,12 +258,39 @@ namespace System.Windows
         }
     }
 
+    [ContentProperty("States")]
+    public class VisualStateGroup : DependencyObject
+    {
+        public string Name { get; set; }
+        public List<VisualState> States { get; } = new List<VisualState>();
+    }
+
+    [ContentProperty("Storyboard")]
+    public class VisualState : DependencyObject
+    {
+        public string Name { get; set; }
+        public Storyboard Storyboard { get; set; }
+    }
+
     public static class VisualStateManager
     {
-        /// <summary>Records the state; the storyboards of the XAML's visual states are not run.</summary>
+        public static IList GetVisualStateGroups(FrameworkElement obj) { return obj.VisualStateGroups; }
+
+        /// <summary>Records the state and runs its storyboard from the visual state groups of the
+        /// control's content: each key frame's value is set at once on the named element.</summary>
         public static bool GoToState(System.Windows.Controls.Control control, string stateName, bool useTransitions)
         {
             control.VisualState = stateName;
+            var root = (control as System.Windows.Controls.ContentControl)?.Content as FrameworkElement;
+            VisualState state = root?.VisualStateGroups.SelectMany(g => g.States).FirstOrDefault(s => s.Name == stateName);
+            if (state == null) return false;
+            foreach (var animation in state.Storyboard?.Children.OfType<ObjectAnimationUsingKeyFrames>() ?? Enumerable.Empty<ObjectAnimationUsingKeyFrames>())
+            {
+                object target = root.FindName(animation.TargetName);
+                PropertyInfo property = target.GetType().GetProperty(animation.TargetProperty);
+                foreach (var frame in animation.KeyFrames)
+                    property.SetValue(target, XamlContext.ConvertTo(frame.Value, property.PropertyType));
+            }
             return true;
         }
     }

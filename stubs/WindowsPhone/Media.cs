@@ -1,9 +1,12 @@
 // Stand-in for Silverlight's media types on Windows Phone (System.Windows.Media, .Imaging,
-// .Animation): images are read, not drawn; transforms hold their values.
+// .Animation): images are read, not drawn; transforms hold their values; storyboards set their
+// key frames' values at once.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Threading.Tasks;
+using System.Windows.Markup;
 
 namespace System.Windows.Media
 {
@@ -108,6 +111,30 @@ namespace System.Windows.Media.Imaging
 
 namespace System.Windows.Media.Animation
 {
-    /// <summary>Storyboards are kept in the XAML, not run.</summary>
-    public class Storyboard : DependencyObject { }
+    public abstract class Timeline : DependencyObject
+    {
+        internal string TargetName;
+        internal string TargetProperty;
+    }
+
+    /// <summary>Run by VisualStateManager.GoToState: its key frames apply at once, with no timing.</summary>
+    [ContentProperty("Children")]
+    public class Storyboard : Timeline
+    {
+        public List<Timeline> Children { get; } = new List<Timeline>();
+
+        public static void SetTargetName(Timeline element, string name) { element.TargetName = name; }
+        public static void SetTargetProperty(Timeline element, string path) { element.TargetProperty = path; }
+    }
+
+    [ContentProperty("KeyFrames")]
+    public class ObjectAnimationUsingKeyFrames : Timeline
+    {
+        public List<DiscreteObjectKeyFrame> KeyFrames { get; } = new List<DiscreteObjectKeyFrame>();
+    }
+
+    public class DiscreteObjectKeyFrame : DependencyObject
+    {
+        public object Value { get; set; }
+    }
 }

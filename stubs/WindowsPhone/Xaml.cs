@@ -1,6 +1,6 @@
 // Stand-in for Silverlight's XAML reader and data binding: builds a component's element tree from
 // its embedded XAML (names, events, literal values, property elements, attached properties,
-// resources, {StaticResource}, {Binding}, data templates). No styles, layout or drawing.
+// resources, {StaticResource}, {Binding}, data templates, visual states). No styles, layout or drawing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,7 +20,7 @@ namespace System.Windows
         internal static readonly XNamespace X = "http://schemas.microsoft.com/winfx/2006/xaml";
         private static readonly string[] DefaultNamespaces =
         {
-            "System.Windows.Controls", "System.Windows", "System.Windows.Media"
+            "System.Windows.Controls", "System.Windows", "System.Windows.Media", "System.Windows.Media.Animation"
         };
 
         private readonly object component;
@@ -80,7 +80,7 @@ namespace System.Windows
                     if (attribute.Name == X + "Name")
                     {
                         names[attribute.Value] = target;
-                        if (element != null) element.Name = attribute.Value;
+                        if (type.GetProperty("Name")?.CanWrite == true) type.GetProperty("Name").SetValue(target, attribute.Value);
                         continue;
                     }
                     string name = attribute.Name.LocalName;
@@ -111,6 +111,8 @@ namespace System.Windows
                         PropertyInfo property = type.GetProperty(member);
                         if (property != null && (type.Name == owner || Resolve(child.Name.Namespace + owner)?.IsAssignableFrom(type) == true))
                             SetProperty(target, property, child.Elements());
+                        else if (Resolve(child.Name.Namespace + owner)?.GetMethod("Get" + member)?.Invoke(null, new[] { target }) is IList list)
+                            foreach (var item in child.Elements()) list.Add(Build(item));
                         else if (child.Elements().Any())
                             SetAttached(target, child.Name.Namespace, name, () => Build(child.Elements().First()));
                         continue;

@@ -21,6 +21,7 @@ namespace ImageViewer.Tests
             string screen = phone.Screen();
             var interesting = Device.Interesting(1, 40);
             Assert.StartsWith("== PublicPicPage [NotIsLoading]", screen);
+            Assert.DoesNotContain("Please wait...", screen);
             Assert.Equal(interesting.Count, Device.Count(screen, "ListPictureBox"));
             Assert.True(screen.IndexOf(interesting[0].Title) < screen.IndexOf(interesting[1].Title));
             Assert.Contains("tile: Live Tile Flickr " + interesting[1].ThumbnailUrl, screen);
