@@ -261,7 +261,6 @@ namespace System.Windows
     [ContentProperty("States")]
     public class VisualStateGroup : DependencyObject
     {
-        public string Name { get; set; }
         public List<VisualState> States { get; } = new List<VisualState>();
     }
 
@@ -284,7 +283,8 @@ namespace System.Windows
             var root = (control as System.Windows.Controls.ContentControl)?.Content as FrameworkElement;
             VisualState state = root?.VisualStateGroups.SelectMany(g => g.States).FirstOrDefault(s => s.Name == stateName);
             if (state == null) return false;
-            foreach (var animation in state.Storyboard?.Children.OfType<ObjectAnimationUsingKeyFrames>() ?? Enumerable.Empty<ObjectAnimationUsingKeyFrames>())
+            if (state.Storyboard == null) return true;
+            foreach (var animation in state.Storyboard.Children.OfType<ObjectAnimationUsingKeyFrames>())
             {
                 object target = root.FindName(animation.TargetName);
                 PropertyInfo property = target.GetType().GetProperty(animation.TargetProperty);

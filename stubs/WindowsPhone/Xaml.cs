@@ -80,7 +80,7 @@ namespace System.Windows
                     if (attribute.Name == X + "Name")
                     {
                         names[attribute.Value] = target;
-                        if (type.GetProperty("Name")?.CanWrite == true) type.GetProperty("Name").SetValue(target, attribute.Value);
+                        type.GetProperty("Name")?.SetValue(target, attribute.Value);
                         continue;
                     }
                     string name = attribute.Name.LocalName;
