@@ -24,6 +24,10 @@ namespace ImageViewer.Common
                     {
                         return 2;
                     }
+                case GeoAccuracy.Level4:
+                    {
+                        return 4;
+                    }
                 case GeoAccuracy.Level5:
                     {
                         return 5;

@@ -31,7 +31,7 @@ namespace ImageViewer.Controls
 
         /// <summary>
         /// First gets a request token, then opens the authorize page. action receives the
-        /// access-token result.
+        /// access-token result, or the request token's error when that call fails.
         /// </summary>
         public void Logion(Action<FlickrResult<OAuthAccessToken>> action)
         {
@@ -43,6 +43,14 @@ namespace ImageViewer.Controls
                 // the UI thread.
                 Dispatcher.BeginInvoke(() =>
                 {
+                    if (callBack.HasError)
+                    {
+                        if (this.action != null)
+                        {
+                            this.action(new FlickrResult<OAuthAccessToken> { HasError = true, ErrorMessage = callBack.ErrorMessage });
+                        }
+                        return;
+                    }
                     loginBrowser.Navigate(new Uri(string.Format("http://m.flickr.com/services/oauth/authorize?oauth_token={0}", oAuthRequestToken.Token)));
                 });
             });
@@ -60,8 +68,10 @@ namespace ImageViewer.Controls
                 Dictionary<string, string> dico = OauthHelper.GetQueryParameters(e.Uri.ToString());
                 flickr.OAuthGetAccessTokenAsync(oAuthRequestToken, dico["oauth_verifier"].ToString(), callback =>
                 {
-                    // Saved before action runs, so the callback can read the stored token.
-                    IsoAccessToken.Current.SaveData(callback.Result);
+                    // Saved before action runs, so the callback can read the stored token; a failed
+                    // exchange keeps the token stored before.
+                    if (!callback.HasError)
+                        IsoAccessToken.Current.SaveData(callback.Result);
                     Dispatcher.BeginInvoke(() =>
                     {
                         if (this.action != null)

@@ -50,7 +50,7 @@ namespace ImageViewer.View
                 // Works on the image in the current pivot item only; mg stays null while that
                 // container has not been generated.
                 PivotItem container = MainPovit.ItemContainerGenerator.ContainerFromIndex(MainPovit.SelectedIndex) as PivotItem;
-                Image mg = FindChildOfType<Image>(container);
+                Image mg = container == null ? null : FindChildOfType<Image>(container);
                 if (mg != null)
                 {
                     CompositeTransform composite = mg.RenderTransform as CompositeTransform;
@@ -106,6 +106,18 @@ namespace ImageViewer.View
                 OriginalPicViewModel.Url = dictionary["Url"];
             }
             base.OnNavigatedTo(e);
+        }
+
+        /// <summary>
+        /// Going back leaves the page for good, so the accelerometer is stopped.
+        /// </summary>
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            if (e.NavigationMode == NavigationMode.Back)
+            {
+                acc.Stop();
+            }
+            base.OnNavigatedFrom(e);
         }
 
         /// <summary>

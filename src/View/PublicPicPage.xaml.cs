@@ -51,31 +51,40 @@ namespace ImageViewer.View
 
         /// <summary>
         /// A new worker is created on every visit and starts loading popular and recent lists off
-        /// the UI thread.
+        /// the UI thread; leaving the page cancels it.
         /// </summary>
         protected override void OnNavigatedTo(System.Windows.Navigation.NavigationEventArgs e)
         {
             base.OnNavigatedTo(e);
 
                 BackgroundCheckWorker = new BackgroundWorker();
+                BackgroundCheckWorker.WorkerSupportsCancellation = true;
                 BackgroundCheckWorker.DoWork += new DoWorkEventHandler(BackgroundCheckWorker_DoWork);
                 BackgroundCheckWorker.RunWorkerAsync();
         }
 
+        protected override void OnNavigatedFrom(System.Windows.Navigation.NavigationEventArgs e)
+        {
+            base.OnNavigatedFrom(e);
+            BackgroundCheckWorker.CancelAsync();
+        }
+
         public void BackgroundCheckWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-                if (!BackgroundCheckWorker.CancellationPending)
+                BackgroundWorker worker = sender as BackgroundWorker;
+                if (!worker.CancellationPending)
                 {
-                    Refresh();
+                    Refresh(worker);
                 }
         }
 
         /// <summary>
-        /// Runs on the worker thread; AddToPic calls StopWakeUpAnimation when it completes.
+        /// Runs on the worker thread; AddToPic calls StopWakeUpAnimation when it completes, for the
+        /// same worker, so each visit's refreshes run on that visit's worker.
         /// </summary>
-        private void Refresh()
+        private void Refresh(BackgroundWorker worker)
         {
-            publicPicViewModel.AddToPic(() => StopWakeUpAnimation());
+            publicPicViewModel.AddToPic(() => StopWakeUpAnimation(worker));
 
             publicPicViewModel.GetRecentList((callback) =>
                 {
@@ -88,7 +97,7 @@ namespace ImageViewer.View
         /// The first completion switches the page out of its loading state; animation keeps that
         /// from happening twice.
         /// </summary>
-        private void StopWakeUpAnimation()
+        private void StopWakeUpAnimation(BackgroundWorker worker)
         {
             if (!animation)
                 Dispatcher.BeginInvoke(() =>
@@ -97,14 +106,15 @@ namespace ImageViewer.View
                         animation = true;
                     });
                 // Re-runs the refresh only once the worker has finished, after sleeping
-                // CheckUpdateSecondSpan on the calling thread; a value of 0 or less turns polling
-                // off.
-                if (!BackgroundCheckWorker.IsBusy)
+                // CheckUpdateSecondSpan on the calling thread, unless the page was left meanwhile;
+                // a value of 0 or less turns polling off.
+                if (!worker.IsBusy)
                 {
                     if (ImageViewer.Helper.AppSetting.CheckUpdateSecondSpan > 0)
                     {
                         System.Threading.Thread.Sleep(ImageViewer.Helper.AppSetting.CheckUpdateSecondSpan);
-                        BackgroundCheckWorker.RunWorkerAsync();
+                        if (!worker.CancellationPending)
+                            worker.RunWorkerAsync();
                     }
                 }
         }

@@ -70,6 +70,9 @@ namespace ImageViewer.View
             kvs.Add(new KeyValuePair<string, int>("40秒", 40000));
             kvs.Add(new KeyValuePair<string, int>("60秒", 60000));
 
+            // Refilling on a later visit clears the selection; as on the first visit, selection
+            // changes are ignored until the list has loaded again.
+            checkUpdateStatus = false;
             listCheckData.ItemsSource = kvs;
             // Values are compared exactly; a stored interval not in this list gives a default pair
             // with a null key and 0.

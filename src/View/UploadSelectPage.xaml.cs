@@ -58,11 +58,12 @@ namespace ImageViewer.View
 
         private void UploadBarIconButton_Click(object sender, EventArgs e)
         {
-            // The progress bar is shown even when no photo has been chosen, and nothing hides it
-            // in that case.
-            loadingProgressBar.Visibility = Visibility.Visible;
+            // The progress bar is shown only when a chosen photo is sent.
             if(uploadSelectViewModel.Stream != null)
+            {
+                loadingProgressBar.Visibility = Visibility.Visible;
                 uploadSelectViewModel.UploadPhotos(UploadSuccess);
+            }
         }
 
         /// <summary>

@@ -106,7 +106,8 @@ namespace ImageViewer.ViewModel
             InterestingPhotos = new ObservableCollection<Photo>();
             MyContacts = new ObservableCollection<Contact>();
             // Each of the five loaders below starts an independent async request, so their results
-            // can arrive in any order.
+            // can arrive in any order; a failed request leaves its list empty. Results are added on
+            // the UI dispatcher, as the lists are bound.
             GetMyPublicPhoto();
             GetMyFavourite();
             GetPhotosOf();
@@ -129,15 +130,19 @@ namespace ImageViewer.ViewModel
             // TotalStreams reports the full count from the server.
             flickr.PeopleGetPhotosAsync(IsoAccessToken.Current.LoadData().UserId, PhotoSearchExtras.All, 1, 4, callback =>
             {
-                foreach (var item in callback.Result)
+                if (callback.HasError) return;
+                Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    Pictures.Add(item);
-                }
-                TotalStreams = callback.Result.Total.ToString();
-                // Shares this collection with the app so OriginalPicViewModel can pick it up when
-                // it is constructed; a page built before this callback runs sees the earlier value
-                // of app.Photos.
-                app.Photos = Pictures;
+                    foreach (var item in callback.Result)
+                    {
+                        Pictures.Add(item);
+                    }
+                    TotalStreams = callback.Result.Total.ToString();
+                    // Shares this collection with the app so OriginalPicViewModel can pick it up when
+                    // it is constructed; a page built before this callback runs sees the earlier value
+                    // of app.Photos.
+                    app.Photos = Pictures;
+                });
             });
 
         }
@@ -148,11 +153,15 @@ namespace ImageViewer.ViewModel
             // than from the number of items added.
             flickrHelper.flickr.FavoritesGetListAsync(1, 4, callback =>
             {
-                foreach (var item in callback.Result)
+                if (callback.HasError) return;
+                Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    Favourites.Add(item);
-                }
-                TotalFavourite = callback.Result.Total.ToString();
+                    foreach (var item in callback.Result)
+                    {
+                        Favourites.Add(item);
+                    }
+                    TotalFavourite = callback.Result.Total.ToString();
+                });
             });
         }
 
@@ -160,11 +169,15 @@ namespace ImageViewer.ViewModel
         {
             flickrHelper.flickr.PeopleGetPhotosOfAsync(IsoAccessToken.Current.LoadData().UserId, PhotoSearchExtras.All, 1, 4, callback =>
             {
-                foreach (var item in callback.Result)
+                if (callback.HasError) return;
+                Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    PhotosOfYou.Add(item);
-                }
-                TotalPhotosOf = callback.Result.Total.ToString();
+                    foreach (var item in callback.Result)
+                    {
+                        PhotosOfYou.Add(item);
+                    }
+                    TotalPhotosOf = callback.Result.Total.ToString();
+                });
             });
         }
 
@@ -173,10 +186,14 @@ namespace ImageViewer.ViewModel
             // Loads 20 items and sets no total, unlike the other loaders.
             flickrHelper.flickr.InterestingnessGetListAsync(PhotoSearchExtras.All, 1, 20, callback =>
             {
-                foreach (var item in callback.Result)
+                if (callback.HasError) return;
+                Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    InterestingPhotos.Add(item);
-                }
+                    foreach (var item in callback.Result)
+                    {
+                        InterestingPhotos.Add(item);
+                    }
+                });
             });
         }
 
@@ -184,12 +201,16 @@ namespace ImageViewer.ViewModel
         {
             flickrHelper.flickr.ContactsGetListAsync(callback => 
             { 
-                foreach(var item in callback.Result)
+                if (callback.HasError) return;
+                Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    MyContacts.Add(item);
-                }
-                // Total is the server-side contact count, not MyContacts.Count.
-                TotalContacts=callback.Result.Total.ToString();
+                    foreach(var item in callback.Result)
+                    {
+                        MyContacts.Add(item);
+                    }
+                    // Total is the server-side contact count, not MyContacts.Count.
+                    TotalContacts=callback.Result.Total.ToString();
+                });
             });
         }
 

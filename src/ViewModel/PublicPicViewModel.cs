@@ -168,8 +168,8 @@ namespace ImageViewer.ViewModel
         }
 
         /// <summary>
-        /// Clears the previous results before the request starts; unlike the other loaders, items
-        /// are added without going through the dispatcher.
+        /// Clears the previous results before the request starts; the response is handled on the
+        /// dispatcher and replaces whatever an earlier search's response added.
         /// </summary>
         public void GetSearchResult(Action<FlickrResult<PhotoCollection>> action)
         {
@@ -181,24 +181,28 @@ namespace ImageViewer.ViewModel
             SearchPhotos.Clear();
             flickrHelper.flickr.PhotosSearchAsync(options, callback =>
             {
-                if (callback.HasError)
+                Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    if (action != null)
+                    if (callback.HasError)
                     {
-                        action(callback);
+                        if (action != null)
+                        {
+                            action(callback);
+                        }
                     }
-                }
-                else
-                {
-                    foreach (var p in callback.Result)
+                    else
                     {
-                        SearchPhotos.Add(p);
+                        SearchPhotos.Clear();
+                        foreach (var p in callback.Result)
+                        {
+                            SearchPhotos.Add(p);
+                        }
+                        if (action != null)
+                        {
+                            action(callback);
+                        }
                     }
-                    if (action != null)
-                    {
-                        action(callback);
-                    }
-                }
+                });
             });
         }
 

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Windows;
 using FlickrNet;
 
 namespace ImageViewer.ViewModel
@@ -31,8 +32,9 @@ namespace ImageViewer.ViewModel
         }
 
         /// <summary>
-        /// Asks Flickr for up to 30 photos with the current Tags and adds them to Photos; Photos is
-        /// not cleared first, so results pile up across searches.
+        /// Asks Flickr for up to 30 photos with the current Tags and adds them to Photos on the UI
+        /// dispatcher; a failed search adds nothing. Photos is not cleared first, so results pile
+        /// up across searches.
         /// </summary>
         public void GetSearchResult()
         {
@@ -42,10 +44,14 @@ namespace ImageViewer.ViewModel
             fh.flickr.PhotosSearchAsync(i,
                 callback =>
                 {
-                    foreach (var item in callback.Result)
+                    if (callback.HasError) return;
+                    Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
-                        Photos.Add(item);
-                    }
+                        foreach (var item in callback.Result)
+                        {
+                            Photos.Add(item);
+                        }
+                    });
                 });
         }
     }

@@ -194,12 +194,14 @@ namespace System.Windows.Controls
                 itemsSource = value;
                 if (value is INotifyCollectionChanged changing) changing.CollectionChanged += SourceChanged;
                 Regenerate();
+                OnItemsSourceChanged();
             }
         }
 
-        /// <summary>Collections may change on other threads; the items are realized again on the UI thread.</summary>
+        /// <summary>As on the phone, a bound collection may change only on the UI thread; the items are realized again after the change.</summary>
         private void SourceChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (!Dispatcher.CheckAccess()) throw new UnauthorizedAccessException("Invalid cross-thread access.");
             lock (Containers)
             {
                 if (regenerationQueued) return;
@@ -209,6 +211,8 @@ namespace System.Windows.Controls
         }
 
         internal virtual UIElement ItemsHost { get { return this; } }
+
+        internal virtual void OnItemsSourceChanged() { }
 
         protected virtual ContentControl CreateContainer() { return new ContentPresenter(); }
 
@@ -293,6 +297,9 @@ namespace System.Windows.Controls
         {
             if (selectedIndex >= Realized.Count) SelectedIndex = -1;
         }
+
+        /// <summary>A new items source clears the selection, raising SelectionChanged.</summary>
+        internal override void OnItemsSourceChanged() { SelectedIndex = -1; }
     }
 
     public class ListBoxItem : ContentControl { }

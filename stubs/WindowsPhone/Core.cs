@@ -7,6 +7,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Interop;
@@ -23,6 +24,10 @@ namespace System.Windows.Threading
     public class Dispatcher
     {
         private readonly Queue<Action> queue = new Queue<Action>();
+        private Thread thread;
+
+        /// <summary>Whether the caller is on the UI thread: the thread that last ran the queue.</summary>
+        public bool CheckAccess() { return thread == null || thread == Thread.CurrentThread; }
 
         public void BeginInvoke(Action action)
         {
@@ -33,6 +38,7 @@ namespace System.Windows.Threading
         internal int RunPending()
         {
             int count = 0;
+            thread = Thread.CurrentThread;
             while (true)
             {
                 Action action;

@@ -99,7 +99,11 @@ namespace Microsoft.Phone.Controls
 
         protected virtual void OnNavigatedTo(NavigationEventArgs e) { }
 
+        protected virtual void OnNavigatedFrom(NavigationEventArgs e) { }
+
         internal void NavigatedTo(NavigationEventArgs e) { OnNavigatedTo(e); }
+
+        internal void NavigatedFrom(NavigationEventArgs e) { OnNavigatedFrom(e); }
     }
 
     public class PhoneApplicationFrame : ContentControl
@@ -147,6 +151,7 @@ namespace Microsoft.Phone.Controls
 
         private void Show(PhoneApplicationPage page, Uri uri, NavigationMode mode)
         {
+            (Content as PhoneApplicationPage)?.NavigatedFrom(new NavigationEventArgs(page, uri, mode));
             current = uri;
             Content = page;
             page.NavigationService = new NavigationService(this);

@@ -149,6 +149,8 @@ namespace Microsoft.Devices.Sensors
 
         public void Start() { lock (Started) Started.Add(this); }
 
+        public void Stop() { lock (Started) Started.Remove(this); }
+
         internal void Read(Vector3 acceleration)
         {
             CurrentValueChanged?.Invoke(this, new SensorReadingEventArgs<AccelerometerReading>

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows;
 using FlickrNet;
 using ImageViewer.Common;
 using ImageViewer.Helper;
@@ -41,9 +42,19 @@ namespace ImageViewer.Tests
             int before = pictures.Count;
             string id = Device.Upload("wanderpix", "Fresh upload", "fresh");
             phone.Until(() => pictures.Count > before);
-            AppSetting.CheckUpdateSecondSpan = 0;
             Assert.Equal(id, pictures[0].PhotoId);
             Assert.Equal(before + 1, pictures.Count);
+
+            // Left for the settings page, the public page stops refreshing; back on it, it refreshes again.
+            phone.Touch("tap SettingImage");
+            string later = Device.Upload("wanderpix", "Later upload", "later");
+            System.Threading.Thread.Sleep(1500);
+            phone.Settle();
+            Assert.Equal(before + 1, pictures.Count);
+            phone.Touch("back");
+            phone.Until(() => pictures.Count > before + 1);
+            AppSetting.CheckUpdateSecondSpan = 0;
+            Assert.Equal(later, pictures[0].PhotoId);
         }
 
         [Fact]
@@ -80,6 +91,11 @@ namespace ImageViewer.Tests
             screen = phone.Do("back\ntype txtTags \nkey txtTags Enter");
             Assert.Contains("Type a tag to search for photos.", screen);
             Assert.DoesNotContain("list ListPhotosBoxs", screen);
+
+            var model = new SearchByTagPageViewModel();
+            model.GetSearchResult();
+            phone.Settle();
+            Assert.Empty(model.Photos);
         }
 
         [Fact]
@@ -141,6 +157,23 @@ namespace ImageViewer.Tests
         }
 
         [Fact]
+        public void FailedSignInKeepsTheAppSignedOut()
+        {
+            var phone = Device.FreshStart();
+            phone.Touch("tap SignInLink");
+            var page = (PhoneApplicationPage)phone.App.RootFrame.Content;
+            var browser = (WebBrowser)((FrameworkElement)page.FindName("logionBrowser1")).FindName("loginBrowser");
+            // Approved twice on Flickr: the first redirect's verifier no longer holds.
+            string stale = SignInPage.Approve(browser.Source.ToString(), "catlady42");
+            SignInPage.Approve(browser.Source.ToString(), "catlady42");
+            browser.Navigate(new Uri(stale));
+            phone.Settle();
+            Assert.StartsWith("== LoginPage", phone.Screen());
+            phone.Touch("quit");
+            Assert.StartsWith("== PublicPicPage", Device.Restart().Screen());
+        }
+
+        [Fact]
         public void SignedInPageShowsTheUsersListsWithTotals()
         {
             var phone = Device.FreshStart("sunnyside");
@@ -152,6 +185,13 @@ namespace ImageViewer.Tests
             Assert.Contains("# photos of you\n7\nlist ListPhotosOfBox: 4 items", phone.Do("select MainPivot 2"));
             Assert.Contains("list ListInterestingBox: " + Device.Interesting(1, 20).Count + " items", phone.Do("select MainPivot 3"));
             Assert.Contains("# contacts\n3\nlist ListContactsBox: 3 items\n  - urbanfox\n  - catlady42\n  - wanderpix", phone.Do("select MainPivot 4"));
+
+            // A token Flickr no longer honours (access revoked): the lists stay empty.
+            phone.Touch("quit");
+            IsoAccessToken.Current.SaveData(new OAuthAccessToken { Token = "revoked", TokenSecret = token.TokenSecret, UserId = token.UserId });
+            screen = Device.Restart().Screen();
+            Assert.Contains("# My Photos\n0\nlist ListMyPhotosBox: 0 items", screen);
+            Assert.DoesNotContain("! unhandled", screen);
         }
 
         [Fact]
@@ -186,6 +226,10 @@ namespace ImageViewer.Tests
             screen = phone.Do("check LoginToggle");
             Assert.StartsWith("== PublicPicPage", screen);
             Assert.Null(IsoAccessToken.Current.LoadData().Token);
+
+            // Back on the settings page, the list shows the stored interval again and is not written.
+            Assert.Contains("list listCheckData: 4 items, selected 0", phone.Do("back"));
+            Assert.Equal(0, AppSetting.CheckUpdateSecondSpan);
 
             phone.Touch("quit");
             screen = Device.Restart().Screen();
