@@ -8,19 +8,19 @@ namespace ImageViewer.Helper
         /// <summary>
         /// 每次检查的时间间隔
         /// </summary>
-        static int checkUpdateSecondSpan = -1;
+        static int checkUpdateMillisecondSpan = -1;
         /// <summary>
         /// -1 means nothing has been set in this run; the getter then reads the stored
         /// "checkUpdateTime" and gives 0 when it is absent.
         /// </summary>
-        public static int CheckUpdateSecondSpan
+        public static int CheckUpdateMillisecondSpan
         {
             get
             {
                 // The stored value is not cached here, so until the setter runs every read goes
                 // back to isolated storage.
-                if (checkUpdateSecondSpan > -1)
-                    return checkUpdateSecondSpan;
+                if (checkUpdateMillisecondSpan > -1)
+                    return checkUpdateMillisecondSpan;
 
                 Object valueObject = IsolateKeyValue.Get("checkUpdateTime");
                 if (valueObject != null)
@@ -29,7 +29,7 @@ namespace ImageViewer.Helper
             }
             set
             {
-                checkUpdateSecondSpan = value;
+                checkUpdateMillisecondSpan = value;
                 IsolateKeyValue.Set("checkUpdateTime", value);
             }
         }

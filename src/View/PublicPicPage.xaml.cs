@@ -106,13 +106,13 @@ namespace ImageViewer.View
                         animation = true;
                     });
                 // Re-runs the refresh only once the worker has finished, after sleeping
-                // CheckUpdateSecondSpan on the calling thread, unless the page was left meanwhile;
+                // CheckUpdateMillisecondSpan on the calling thread, unless the page was left meanwhile;
                 // a value of 0 or less turns polling off.
                 if (!worker.IsBusy)
                 {
-                    if (ImageViewer.Helper.AppSetting.CheckUpdateSecondSpan > 0)
+                    if (ImageViewer.Helper.AppSetting.CheckUpdateMillisecondSpan > 0)
                     {
-                        System.Threading.Thread.Sleep(ImageViewer.Helper.AppSetting.CheckUpdateSecondSpan);
+                        System.Threading.Thread.Sleep(ImageViewer.Helper.AppSetting.CheckUpdateMillisecondSpan);
                         if (!worker.CancellationPending)
                             worker.RunWorkerAsync();
                     }

@@ -28,7 +28,7 @@ namespace ImageViewer.Tests
         public static Phone FreshStart(string user = null, int updateInterval = 0)
         {
             ClearStorage();
-            AppSetting.CheckUpdateSecondSpan = updateInterval;
+            AppSetting.CheckUpdateMillisecondSpan = updateInterval;
             if (user != null) IsoAccessToken.Current.SaveData(Token(user));
             return Restart();
         }

@@ -53,7 +53,7 @@ namespace ImageViewer.Tests
             Assert.Equal(before + 1, pictures.Count);
             phone.Touch("back");
             phone.Until(() => pictures.Count > before + 1);
-            AppSetting.CheckUpdateSecondSpan = 0;
+            AppSetting.CheckUpdateMillisecondSpan = 0;
             Assert.Equal(later, pictures[0].PhotoId);
         }
 
@@ -220,8 +220,8 @@ namespace ImageViewer.Tests
             screen = phone.Do("check radioButtonCh\nselect listCheckData 1");
             Assert.Contains("list listCheckData: 4 items, selected 1", screen);
             Assert.Equal("zh-CN", SelectLanguageHelper.GetValueOrDefault("language", ""));
-            Assert.Equal(30000, AppSetting.CheckUpdateSecondSpan);
-            AppSetting.CheckUpdateSecondSpan = 0;
+            Assert.Equal(30000, AppSetting.CheckUpdateMillisecondSpan);
+            AppSetting.CheckUpdateMillisecondSpan = 0;
 
             screen = phone.Do("check LoginToggle");
             Assert.StartsWith("== PublicPicPage", screen);
@@ -229,7 +229,7 @@ namespace ImageViewer.Tests
 
             // Back on the settings page, the list shows the stored interval again and is not written.
             Assert.Contains("list listCheckData: 4 items, selected 0", phone.Do("back"));
-            Assert.Equal(0, AppSetting.CheckUpdateSecondSpan);
+            Assert.Equal(0, AppSetting.CheckUpdateMillisecondSpan);
 
             phone.Touch("quit");
             screen = Device.Restart().Screen();
