@@ -15,7 +15,7 @@ namespace ImageViewer.View
     {
         App app = Application.Current as App;
 
-        PublicPicViewModel pm = new ViewModelLocator().PublicPicViewModel;
+        PublicPicViewModel publicPicViewModel = new ViewModelLocator().PublicPicViewModel;
 
         public SearchByTagPage()
         {
@@ -27,7 +27,7 @@ namespace ImageViewer.View
         {
             // The callback hides the list and shows the error text on failure, but the result
             // counter and the end of the progress bar happen either way.
-            pm.GetSearchResult(callback =>
+            publicPicViewModel.GetSearchResult(callback =>
             {
                 if (callback.HasError)
                 {
@@ -46,13 +46,13 @@ namespace ImageViewer.View
                 }
             });
 
-            this.DataContext = pm;
+            this.DataContext = publicPicViewModel;
         }
         private void ListPhotosBoxs_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // The whole result list is handed over before the deselect check, so the detail page
             // can page through every search result.
-            app.Photos = pm.SearchPhotos;
+            app.Photos = publicPicViewModel.SearchPhotos;
             // Resetting SelectedIndex to -1 below raises this handler again, and this return stops
             // that second call.
             if (((ListBox)sender).SelectedIndex == -1) return;
@@ -60,7 +60,7 @@ namespace ImageViewer.View
             var photo = ((ListBox)sender).SelectedItem as FlickrNet.Photo;
             app.Photo = photo;
 
-            int position = pm.SearchPhotos.IndexOf(photo);
+            int position = publicPicViewModel.SearchPhotos.IndexOf(photo);
             app.PhotoIndex = position;
 
             // Navigation is queued on the dispatcher so it runs after this selection change has

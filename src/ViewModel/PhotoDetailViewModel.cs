@@ -111,12 +111,12 @@ namespace ImageViewer.ViewModel
                }
            };
         }
-        private ObservableCollection<Tags> bm;
+        private ObservableCollection<Tags> labels;
 
         public ObservableCollection<Tags> Labels
         {
-            get { return bm; }
-            set { bm = value; }
+            get { return labels; }
+            set { labels = value; }
         }
 
         #endregion
@@ -124,12 +124,12 @@ namespace ImageViewer.ViewModel
     public class Tags
     {
 
-        private string bo;
+        private string _tag;
 
         public string tag
         {
-            get { return bo; }
-            set { bo = value; }
+            get { return _tag; }
+            set { _tag = value; }
         }
 
     }

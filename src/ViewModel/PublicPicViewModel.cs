@@ -42,7 +42,7 @@ namespace ImageViewer.ViewModel
         /// False until the first AddToPic load has appended its results; after that, refreshes
         /// insert only new photos at the top.
         /// </summary>
-        bool Flag = false;
+        bool picturesLoaded = false;
 
         Pictures pics = new Pictures();
 
@@ -125,13 +125,13 @@ namespace ImageViewer.ViewModel
                 {
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
-                        if (!Flag)
+                        if (!picturesLoaded)
                         {
                             foreach (var p in callback.Result)
                             {
                                 Pictures.Add(p);
                             }
-                            Flag = true;
+                            picturesLoaded = true;
                         }
                         else
                         {

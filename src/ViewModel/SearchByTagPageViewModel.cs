@@ -38,10 +38,10 @@ namespace ImageViewer.ViewModel
         /// </summary>
         public void GetSearchResult()
         {
-            Helper.FlickrHelper fh = new Helper.FlickrHelper();
+            Helper.FlickrHelper flickrHelper = new Helper.FlickrHelper();
             // PerPage limits a single call to 30 results.
-            var i = new PhotoSearchOptions { PerPage = 30, Tags = this.Tags };
-            fh.flickr.PhotosSearchAsync(i,
+            var options = new PhotoSearchOptions { PerPage = 30, Tags = this.Tags };
+            flickrHelper.flickr.PhotosSearchAsync(options,
                 callback =>
                 {
                     if (callback.HasError) return;
