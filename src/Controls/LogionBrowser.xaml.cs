@@ -66,7 +66,7 @@ namespace ImageViewer.Controls
             {
                 e.Cancel = true;
                 Dictionary<string, string> dico = OauthHelper.GetQueryParameters(e.Uri.ToString());
-                flickr.OAuthGetAccessTokenAsync(oAuthRequestToken, dico["oauth_verifier"].ToString(), callback =>
+                flickr.OAuthGetAccessTokenAsync(oAuthRequestToken, dico["oauth_verifier"], callback =>
                 {
                     // Saved before action runs, so the callback can read the stored token; a failed
                     // exchange keeps the token stored before.

@@ -24,7 +24,7 @@ namespace ImageViewer.Helper
 
                 Object valueObject = IsolateKeyValue.Get("checkUpdateTime");
                 if (valueObject != null)
-                    return (int)valueObject; ;
+                    return (int)valueObject;
                 return 0;
             }
             set

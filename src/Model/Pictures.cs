@@ -23,7 +23,7 @@ namespace ImageViewer.Model
                new Picture() { Url ="/Images/104.jpg"},
                new Picture() { Url ="/Images/105.jpg"},
                new Picture() { Url ="/Images/106.jpg"}
-            }; ;
+            };
             return picture;
         }
         public Pictures() { }

@@ -149,7 +149,7 @@ namespace ImageViewer.View
             app.PhotoIndex = position;
             this.Dispatcher.BeginInvoke(() =>
             {
-                NavigationService.Navigate(new Uri("/View/PhotoDetailPage.xaml" + string.Format("?Url={0}", position.ToString()), UriKind.Relative));
+                NavigationService.Navigate(new Uri("/View/PhotoDetailPage.xaml" + string.Format("?Url={0}", position), UriKind.Relative));
             });
             (sender as ListBox).SelectedIndex = -1;
         }
@@ -262,7 +262,7 @@ namespace ImageViewer.View
             app.PhotoIndex = position;
             this.Dispatcher.BeginInvoke(() =>
             {
-                NavigationService.Navigate(new Uri("/View/PhotoDetailPage.xaml" + string.Format("?Url={0}", position.ToString()), UriKind.Relative));
+                NavigationService.Navigate(new Uri("/View/PhotoDetailPage.xaml" + string.Format("?Url={0}", position), UriKind.Relative));
             });
             (sender as ListBox).SelectedIndex = -1;
         }

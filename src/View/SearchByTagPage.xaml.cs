@@ -68,7 +68,7 @@ namespace ImageViewer.View
             Dispatcher.BeginInvoke(() =>
             {
                 // The "Url" parameter carries the photo's index in the list, not an address.
-                NavigationService.Navigate(new Uri("/View/PhotoDetailPage.xaml" + string.Format("?Url={0}", position.ToString()), UriKind.Relative));
+                NavigationService.Navigate(new Uri("/View/PhotoDetailPage.xaml" + string.Format("?Url={0}", position), UriKind.Relative));
             });
             ((ListBox)sender).SelectedIndex = -1;
         }

@@ -76,9 +76,8 @@ namespace ImageViewer.View
             listCheckData.ItemsSource = kvs;
             // Values are compared exactly; a stored interval not in this list gives a default pair
             // with a null key and 0.
-            var temp = kvs.Where(k => k.Value == AppSetting.CheckUpdateMillisecondSpan).FirstOrDefault();
             listCheckData.SelectedItem
-                = new KeyValuePair<string, int>(temp.Key, temp.Value);
+                = kvs.Where(k => k.Value == AppSetting.CheckUpdateMillisecondSpan).FirstOrDefault();
         }
 
 
@@ -140,7 +139,7 @@ namespace ImageViewer.View
             if (checkUpdateStatus)
             {
                 // The stored interval is the Value of the chosen pair, in milliseconds.
-                AppSetting.CheckUpdateMillisecondSpan = Int32.Parse(((KeyValuePair<string, int>)listCheckData.SelectedItem).Value.ToString());
+                AppSetting.CheckUpdateMillisecondSpan = ((KeyValuePair<string, int>)listCheckData.SelectedItem).Value;
             }
         }
     }
