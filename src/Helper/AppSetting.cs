@@ -22,7 +22,7 @@ namespace ImageViewer.Helper
                 if (checkUpdateMillisecondSpan > -1)
                     return checkUpdateMillisecondSpan;
 
-                Object valueObject = IsolateKeyValue.Get("checkUpdateTime");
+                Object valueObject = IsolateKeyValue.Get(Common.Constants.checkUpdateTime);
                 if (valueObject != null)
                     return (int)valueObject;
                 return 0;
@@ -30,7 +30,7 @@ namespace ImageViewer.Helper
             set
             {
                 checkUpdateMillisecondSpan = value;
-                IsolateKeyValue.Set("checkUpdateTime", value);
+                IsolateKeyValue.Set(Common.Constants.checkUpdateTime, value);
             }
         }
     }

@@ -14,7 +14,7 @@ namespace ImageViewer.View
     public partial class PicturePage : PhoneApplicationPage
     {
         PictureViewModel pictureViewModel = new PictureViewModel();
-        SaveIsoStorage<Photo> saveDetailIsoStorage = new SaveIsoStorage<Photo>("DetailPhoto");
+        SaveIsoStorage<Photo> saveDetailIsoStorage = new SaveIsoStorage<Photo>(Common.Constants.DetailPhoto);
         App app = Application.Current as App;
         
         public PicturePage()

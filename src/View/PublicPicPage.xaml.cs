@@ -26,7 +26,7 @@ namespace ImageViewer.View
         PublicPicViewModel publicPicViewModel = new ViewModelLocator().PublicPicViewModel;
         public bool animation = false;
         App app = Application.Current as App;
-        SaveIsoStorage<System.Collections.ObjectModel.ObservableCollection<Photo>> saveIsoStorage = new SaveIsoStorage<System.Collections.ObjectModel.ObservableCollection<Photo>>("FullScreenPhoto");
+        SaveIsoStorage<System.Collections.ObjectModel.ObservableCollection<Photo>> saveIsoStorage = new SaveIsoStorage<System.Collections.ObjectModel.ObservableCollection<Photo>>(Constants.FullScreenPhoto);
 
         BackgroundWorker backgroundCheckWorker;
 

@@ -16,7 +16,7 @@ namespace ImageViewer.ViewModel
     {
         #region 
 
-        private SaveIsoStorage<Photo> saveIsoStorage = new SaveIsoStorage<Photo>("DetailPhoto");
+        private SaveIsoStorage<Photo> saveIsoStorage = new SaveIsoStorage<Photo>(Common.Constants.DetailPhoto);
 
         #endregion
 
